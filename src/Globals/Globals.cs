@@ -1,0 +1,11 @@
+using System;
+namespace Globals
+{
+    public static class Globals
+    {
+        public static DateTime LocalTime
+        {
+            get { return DateTime.Now; }
+        }
+    }
+}
