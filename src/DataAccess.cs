@@ -40,7 +40,7 @@ namespace GDataAccess
 
             ITable<CustomerTable> table = database.GetTable<CustomerTable>(tableName) ??
                 database.CreateTable<CustomerTable>(tableName);
-            IList<IRow<CustomerTable>> existing = table.FindStructured("id=15");
+            IList<IRow<CustomerTable>> existing = table.FindStructured("address=\"Test  15\"");
             if (existing.Count > 0)
             {
                 existing[0].Element.BankAccount = "uPDATE ID 5";
@@ -57,7 +57,7 @@ namespace GDataAccess
 
             ITable<CustomerTable> table = database.GetTable<CustomerTable>(tableName) ??
                 database.CreateTable<CustomerTable>(tableName);
-            IList<IRow<CustomerTable>> existing = table.FindStructured("id=16");
+            IList<IRow<CustomerTable>> existing = table.FindStructured("address=\"Test  16\"");
             if (existing.Count > 0)
             {
                 existing[0].Delete();
