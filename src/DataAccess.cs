@@ -89,7 +89,7 @@ namespace GDataAccess
         }
         public static void UpdateActiveUser(ActiveUserTable activeUserTable)
         {
-            DatabaseClient client = new DatabaseClient("active.user@mail.example", "<APP_PASSWORD>");
+            DatabaseClient client = new DatabaseClient(Environment.GetEnvironmentVariable("ACTIVE_USER"), Environment.GetEnvironmentVariable("ACTIVE_USER_PASSWORD"));
             IDatabase database = client.GetDatabase("ActiveUser") ?? client.CreateDatabase("ActiveUser");
 
             string tableName = "ActiveUser_2_1";

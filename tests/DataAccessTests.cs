@@ -9,7 +9,7 @@ using Sample;
 using Xunit;
 namespace GDataAccess.Tests
 {
-    // One class, so that its tests, sharing GDATADB_DIR, run one at a time.
+    // One class: tests sharing GDATADB_DIR run in turn.
     public class DataAccessTests : IDisposable
     {
         private readonly string folder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
@@ -53,8 +53,9 @@ namespace GDataAccess.Tests
         [Fact]
         public void UpdateActiveUserWritesToTheActiveUserAccount()
         {
+            Environment.SetEnvironmentVariable("ACTIVE_USER", "ann");
             DataAccess.UpdateActiveUser(new ActiveUserTable());
-            Assert.Single(new DatabaseClient("active.user@mail.example", "").GetDatabase("ActiveUser").GetTable<ActiveUserTable>("ActiveUser_2_1").FindAll());
+            Assert.Single(new DatabaseClient("ann", "").GetDatabase("ActiveUser").GetTable<ActiveUserTable>("ActiveUser_2_1").FindAll());
             Assert.Null(new DatabaseClient().GetDatabase("ActiveUser"));
         }
         [Fact]

@@ -1,4 +1,4 @@
-// Stand-in for the GDataDB library: each table is an XML file under GDATADB_DIR (see the README).
+// Stand-in for the GDataDB library: each table is an XML file under GDATADB_DIR.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
