@@ -116,13 +116,13 @@ namespace GDataAccess
         {
             DatabaseClient client = new DatabaseClient();
             IDatabase database = client.GetDatabase("VshopPlusLS") ?? client.CreateDatabase("VshopPlusLS");
-            var _gTable = database.GetTable<GeneratedKeyTable>("GeneratedKeys") ??
+            var table = database.GetTable<GeneratedKeyTable>("GeneratedKeys") ??
               database.CreateTable<GeneratedKeyTable>("GeneratedKeys");
 
             if (!string.IsNullOrEmpty(userName))
-                return _gTable.FindStructured(string.Format("username=\"{0}\"", EscapeQueryValue(userName)));
+                return table.FindStructured(string.Format("username=\"{0}\"", EscapeQueryValue(userName)));
             else
-                return _gTable.FindAll();
+                return table.FindAll();
         }
 
         public static IRow<GenLicenseAccountTable> LoginToLicenseSever(string userName, string pass)
